@@ -37,6 +37,11 @@ namespace Light.Model {
         /// </summary>
         public abstract bool Readable {get;}
 
+        /// <summary>
+        /// Returns the type of the property or field behind this column
+        /// </summary>
+        public abstract Type MemberType {get;}
+
         #endregion
 
         #region Abstract methods

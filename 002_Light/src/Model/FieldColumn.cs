@@ -52,6 +52,11 @@ namespace Light.Model
         {
             get { return true; }
         }
+
+        public override System.Type MemberType
+        {
+            get { return field.FieldType; }
+        }
         #endregion
 
         #region Write/Read

@@ -54,6 +54,11 @@ namespace Light.Model {
         {
             get { return getter != null; }
         }
+
+        public override Type MemberType
+        {
+            get { return property.PropertyType; }
+        }
 		#endregion
 
 		#region Write / Read
