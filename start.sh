@@ -6,8 +6,7 @@ set -e
 cd "$(dirname "$0")"
 dotnet build Backend.slnx -nologo -v q
 mkdir -p data
-pkill -f 'SqlServer.exe|fastcgi-mono-server' || true
-[ -f data/nginx.pid ] && nginx -p "$PWD/" -c nginx.conf -s stop 2>/dev/null || true
+pkill -f 'SqlServer.exe|fastcgi-mono-server|nginx -p .* -c nginx.conf' || true
 sleep 1
 nohup mono stubs/SqlServer/bin/Debug/net48/SqlServer.exe data/People.db > data/sqlserver.log 2>&1 &
 nohup fastcgi-mono-server4 /applications=/:"$PWD/004_WebUI" /socket=tcp:127.0.0.1:9000 > data/fastcgi.log 2>&1 &
