@@ -113,7 +113,10 @@ namespace Tests
             Post("dvPerson$btnCancel", null, first, "Dropped", "43");
             Assert.Contains("<td>Changed</td>", m_Html);
             Assert.DoesNotContain("Dropped", m_Html);
+            Get("PersonList.aspx");
+            Assert.Contains("<td>" + first + "</td><td>Changed</td><td>42</td>", m_Html);
 
+            Get("PersonEdit.aspx?Id=" + id);
             Post("dvPerson$btnDelete");
             Assert.Equal("/PersonList.aspx", m_Path);
             Assert.DoesNotContain(first, m_Html);
