@@ -371,7 +371,7 @@ namespace SqlServer
                     Write(new byte[] { 0x6A, 17, 38, scale });
                 else if (type == typeof(byte[]))
                     Write(new byte[] { 0xA5, 0xFF, 0xFF });
-                else if (Fixed(type, null) == null)
+                else if (Array.IndexOf(FixedTypes, type) < 0)
                 {
                     Write(new byte[] { 0xE7, 0xFF, 0xFF });
                     Write(Collation);
@@ -397,7 +397,7 @@ namespace SqlServer
                     Write(bits[2]);
                     Write(0);
                 }
-                else if (Fixed(type, null) != null)
+                else if (Array.IndexOf(FixedTypes, type) >= 0)
                 {
                     byte[] data = isNull ? new byte[0] : Fixed(type, value);
                     Write((byte)data.Length);
@@ -419,13 +419,10 @@ namespace SqlServer
             }
 
             /// <summary>
-            /// A fixed-length value's bytes; a null value gives a sample of its length, and a type
-            /// that has none gives null.
+            /// The bytes of a value of one of FixedTypes; a null value gives a sample of its length.
             /// </summary>
             private static byte[] Fixed(Type type, object value)
             {
-                if (Array.IndexOf(FixedTypes, type) < 0)
-                    return null;
                 IConvertible v = (value ?? Activator.CreateInstance(type)) as IConvertible;
                 CultureInfo c = CultureInfo.InvariantCulture;
                 if (type == typeof(int)) return BitConverter.GetBytes(v.ToInt32(c));
