@@ -1,5 +1,7 @@
+using System;
 using System.Data;
 using System.Linq;
+using System.Threading;
 using Business;
 using Light;
 using Light.Model;
@@ -40,6 +42,12 @@ namespace Tests
         [Table, Mapping("Missing", DbType.Int32)]
         private class BadMapping { }
 
+        [Table, Mapping("Stamp", DbType.Int32, Concurrency = true)]
+        private class Stamped
+        {
+            public int Stamp { get; set; }
+        }
+
         [Fact]
         public void TableFactoryBuildsColumnsKeysAndTriggersThroughTheTree()
         {
@@ -51,6 +59,7 @@ namespace Tests
             Assert.Equal("Key", table.KeyColumns.Single().Name);
             Assert.Same(table.GetColumn("Id"), table.AutoIncrementColumn);
             Assert.Equal(Actions.AfterActivate, table.Triggers.Single().Action);
+            Assert.True(TableFactory.Build(typeof(Stamped)).GetColumn("Stamp").Concurrency);
         }
 
         [Fact]
@@ -72,6 +81,29 @@ namespace Tests
             cache.Put("k20", 20);
             Assert.Null(cache.Get("k14"));
             Assert.Equal(new object[] { "k15", "k16", "k17", "k18", "k19", "k20" }, cache.Cast<object>());
+        }
+
+        [Fact]
+        public void QueueCacheServesThreadsThatShareIt()
+        {
+            QueueCache cache = new QueueCache(10);
+            Exception error = null;
+            Thread[] threads = Enumerable.Range(0, 4).Select(t => new Thread(() =>
+            {
+                try
+                {
+                    for (int i = 0; i < 100000; i++)
+                    {
+                        cache.Put(t + "k" + i, i);
+                        cache.Get(t + "k" + (i - 1));
+                    }
+                }
+                catch (Exception e) { error = e; }
+            }) { IsBackground = true }).ToArray();
+            foreach (Thread thread in threads)
+                thread.Start();
+            Assert.All(threads, thread => Assert.True(thread.Join(TimeSpan.FromSeconds(30))));
+            Assert.Null(error);
         }
 
         [Fact]
@@ -112,6 +144,7 @@ namespace Tests
             copy.AddParam(DbType.Int32, 2);
             Assert.Single(query.Parameters);
             Assert.True(query.Equals(copy));
+            Assert.Equal(query.GetHashCode(), copy.GetHashCode());
             Assert.False(query.Equals(new Query("[Age] > @age")));
         }
 

@@ -162,11 +162,10 @@ namespace Light {
         }
 
         /// <summary>
-        /// This is reference-based, so two queries that are Equal can still hash differently and
-        /// miss each other in hashed collections.
+        /// This hashes the two clauses that Equals compares, so equal queries hash alike.
         /// </summary>
         public override int GetHashCode() {
-            return base.GetHashCode();
+            return (whereClause == null ? 0 : whereClause.GetHashCode()) ^ (orderClause == null ? 0 : orderClause.GetHashCode());
         }
 
         /// <summary>

@@ -38,16 +38,17 @@ namespace Light.Model
                 // no redim          |        -       |       +       |  you are fine with it            |
                 // no redim          |        -       |       -       |  you are fine with it            |     
 
+                lock(contents){
                 if(newsize < size && newsize < contents.Count){
                     // This removes the oldest Count - newsize items. For example, with Count 20
                     // and newsize 12, n is 7 and indices 7 down to 0 are removed, leaving 12.
                     int n = contents.Count - newsize -1;
 
-                    lock(contents)
                         for(int i=n; i>=0; i--)
                             contents.RemoveAt(i);
                 }
                 size = newsize;
+                }
             }
 		}
 
@@ -60,9 +61,11 @@ namespace Light.Model
 		public void Put(string key, object item)
 		{
 			// Overwriting an existing key still triggers a Clean when the cache is full.
+			lock(contents){
 			if(contents.Count >= size)
                 Clean();
 			contents[key] = item;
+			}
 		}
 
 		/// <summary>
@@ -72,6 +75,7 @@ namespace Light.Model
 		/// <returns>Element or null if the element does not exist</returns>
 		public object Get(string key)
 		{
+			lock(contents)
 			if(contents.Contains(key))
 				return contents[key];
 

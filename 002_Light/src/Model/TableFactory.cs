@@ -57,7 +57,7 @@ namespace Light.Model
                 if(char.IsUpper(mapping.MemberName[0])) {
                     PropertyInfo info = type.GetProperty(mapping.MemberName, FLAGS);
                     if(info != null)
-                        column = new PropertyColumn(info, mapping.Name, mapping.DBType, mapping.Size, mapping.Precision, mapping.Scale, mapping.PrimaryKey, mapping.AutoIncrement);
+                        column = new PropertyColumn(info, mapping.Name, mapping.DBType, mapping.Size, mapping.Precision, mapping.Scale, mapping.PrimaryKey, mapping.AutoIncrement, mapping.Concurrency);
                     else {
                         FieldInfo finfo = type.GetField(mapping.MemberName, FLAGS);
                         if(finfo != null)
