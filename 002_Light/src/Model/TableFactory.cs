@@ -20,7 +20,7 @@ namespace Light.Model
         /// DeclaredOnly makes each step of the inheritance crawl see only its own members, so no
         /// column or trigger is added twice.
         /// </summary>
-        private const BindingFlags FLAGS_2 = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+        private const BindingFlags DECLARED_FLAGS = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
         /// <summary>
         /// A type with TableRef is built from the referenced type. The recursion has no cycle
@@ -129,7 +129,7 @@ namespace Light.Model
             // Only the first ColumnAttribute on a member is used, and the name defaults to the
             // member name.
             object[] array = null;
-            PropertyInfo[] arr = type.GetProperties(FLAGS_2);
+            PropertyInfo[] arr = type.GetProperties(DECLARED_FLAGS);
 
             foreach(PropertyInfo p in arr){
                 array = p.GetCustomAttributes(typeof(ColumnAttribute), false);
@@ -152,7 +152,7 @@ namespace Light.Model
             // Fields follow the same rules as properties: first attribute only, and the member
             // name as the default.
             object[] att = null;
-            FieldInfo[] arr = type.GetFields(FLAGS_2);
+            FieldInfo[] arr = type.GetFields(DECLARED_FLAGS);
 
             foreach(FieldInfo f in arr){
                 att = f.GetCustomAttributes(typeof(ColumnAttribute), false);
@@ -174,15 +174,14 @@ namespace Light.Model
         private static void ProcessTriggers(Type type, List<Trigger> list){
             // Each method with a TriggerAttribute becomes one Trigger for the Action it declares.
             object[] att = null;
-            MethodInfo[] arr = type.GetMethods(FLAGS_2);
+            MethodInfo[] arr = type.GetMethods(DECLARED_FLAGS);
 
-            foreach(MethodInfo f in arr){
-                att = f.GetCustomAttributes(typeof(TriggerAttribute), false);
+            foreach(MethodInfo m in arr){
+                att = m.GetCustomAttributes(typeof(TriggerAttribute), false);
                 if(att.Length == 0) continue;
                 
-                TriggerAttribute ca = (TriggerAttribute)att[0];
-                Trigger trigger = new Trigger(f, ca.Action);
-                list.Add(trigger);
+                TriggerAttribute ta = (TriggerAttribute)att[0];
+                list.Add(new Trigger(m, ta.Action));
             }
         }
         #endregion
