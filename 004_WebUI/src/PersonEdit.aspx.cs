@@ -83,9 +83,8 @@ namespace WebUI
             {
                 // Posted values are mapped onto the cached object itself, so IsDirty compares them
                 // with what was loaded.
-                object personObject = m_Person;
-                DataMapper.Map(e.Values, personObject);
-                Person objPerson = (Person)personObject;
+                Person objPerson = m_Person;
+                DataMapper.Map(e.Values, objPerson);
                 if (objPerson.IsDirty)
                     lblChanged.Text = "Entity has changed.";
                 else
