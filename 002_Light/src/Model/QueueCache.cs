@@ -41,10 +41,10 @@ namespace Light.Model
                 lock(contents){
                 if(newsize < size && newsize < contents.Count){
                     // This removes the oldest Count - newsize items. For example, with Count 20
-                    // and newsize 12, n is 7 and indices 7 down to 0 are removed, leaving 12.
-                    int n = contents.Count - newsize -1;
+                    // and newsize 12, last is 7 and indices 7 down to 0 are removed, leaving 12.
+                    int last = contents.Count - newsize -1;
 
-                        for(int i=n; i>=0; i--)
+                        for(int i=last; i>=0; i--)
                             contents.RemoveAt(i);
                 }
                 size = newsize;
@@ -91,8 +91,8 @@ namespace Light.Model
                 if(contents.Count == size){
                     // This removes size/2 + 1 of the oldest entries. For example, with size 10,
                     // indices 5 down to 0 go, so 6 are removed and 4 remain.
-                    int le = size/2;
-                for(int i=le; i>=0; i--)
+                    int last = size/2;
+                for(int i=last; i>=0; i--)
                     contents.RemoveAt(i);
 
                 }
